@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using UnityEngine.Scripting;
 using UnityEngine.Bindings;
 using System.Runtime.CompilerServices;
 

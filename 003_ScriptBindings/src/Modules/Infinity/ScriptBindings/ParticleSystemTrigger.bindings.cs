@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
-using UnityEngine.Internal;
 using Unity.Collections;
 using Unity.Collections.LowLevel.Unsafe;
 using UnityEngine.Bindings;
-using UnityEngine.Assertions;
 
 namespace UnityEngine
 {
