@@ -49,6 +49,7 @@ namespace UnityEngine.OpenHarmony
             {
                 return;
             }
+            OpenHarmonyPermissionAPI.CheckUserAuthorizedPermission(permission, onPermissionAuthorized, onPermissionUnauthorized);
         }
 
 
@@ -101,6 +102,10 @@ namespace UnityEngine.OpenHarmony
             {
                 return;
             }
+            if (callbacks == null)
+                OpenHarmonyPermissionAPI.RequestUserPermissions(permissions, null, null);
+            else
+                OpenHarmonyPermissionAPI.RequestUserPermissions(permissions, callbacks.onPermissionGranted, callbacks.onPermissionDenied);
         }
     }
 }
