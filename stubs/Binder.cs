@@ -24,34 +24,31 @@ namespace EngineStandIn
         /// </summary>
         public static void Bind()
         {
-            lock (typeof(Binder))
+            if (s_Bound)
+                return;
+            var missing = new List<string>();
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+            foreach (Type type in typeof(StaticAccessorAttribute).Assembly.GetTypes())
             {
-                if (s_Bound)
-                    return;
-                var missing = new List<string>();
-                const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
-                foreach (Type type in typeof(StaticAccessorAttribute).Assembly.GetTypes())
+                foreach (MethodInfo method in type.GetMethods(all))
                 {
-                    foreach (MethodInfo method in type.GetMethods(all))
+                    if ((method.GetMethodImplementationFlags() & MethodImplAttributes.InternalCall) == 0)
+                        continue;
+                    var accessor = method.GetCustomAttribute<StaticAccessorAttribute>() ?? type.GetCustomAttribute<StaticAccessorAttribute>();
+                    Type standIn = accessor == null ? null : typeof(Binder).Assembly.GetType("EngineStandIn." + accessor.Name);
+                    var parameters = Array.ConvertAll(method.GetParameters(), p => p.ParameterType);
+                    MethodInfo target = standIn?.GetMethod(method.Name, BindingFlags.Public | BindingFlags.Static, null, parameters, null);
+                    if (target == null || target.ReturnType != method.ReturnType)
                     {
-                        if ((method.GetMethodImplementationFlags() & MethodImplAttributes.InternalCall) == 0)
-                            continue;
-                        var accessor = method.GetCustomAttribute<StaticAccessorAttribute>() ?? type.GetCustomAttribute<StaticAccessorAttribute>();
-                        Type standIn = accessor == null ? null : typeof(Binder).Assembly.GetType("EngineStandIn." + accessor.Name);
-                        var parameters = Array.ConvertAll(method.GetParameters(), p => p.ParameterType);
-                        MethodInfo target = standIn?.GetMethod(method.Name, BindingFlags.Public | BindingFlags.Static, null, parameters, null);
-                        if (target == null || target.ReturnType != method.ReturnType)
-                        {
-                            missing.Add(type.FullName + "::" + method.Name);
-                            continue;
-                        }
-                        mono_dangerous_add_raw_internal_call(type.FullName + "::" + method.Name, target.MethodHandle.GetFunctionPointer());
+                        missing.Add(type.FullName + "::" + method.Name);
+                        continue;
                     }
+                    mono_dangerous_add_raw_internal_call(type.FullName + "::" + method.Name, target.MethodHandle.GetFunctionPointer());
                 }
-                if (missing.Count > 0)
-                    throw new MissingMethodException("The engine stand-in has no method for: " + string.Join(", ", missing));
-                s_Bound = true;
             }
+            if (missing.Count > 0)
+                throw new MissingMethodException("The engine stand-in has no method for: " + string.Join(", ", missing));
+            s_Bound = true;
         }
     }
 }

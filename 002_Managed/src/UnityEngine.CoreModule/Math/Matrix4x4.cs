@@ -5,9 +5,21 @@ namespace UnityEngine
     /// </summary>
     public struct Matrix4x4
     {
+        /// <summary>
+        /// Column 0.
+        /// </summary>
         public float m00, m10, m20, m30;
+        /// <summary>
+        /// Column 1.
+        /// </summary>
         public float m01, m11, m21, m31;
+        /// <summary>
+        /// Column 2.
+        /// </summary>
         public float m02, m12, m22, m32;
+        /// <summary>
+        /// Column 3.
+        /// </summary>
         public float m03, m13, m23, m33;
 
         /// <summary>
