@@ -2,6 +2,8 @@
 // plain table of JS values. A JS value is a plain C# value: Undefined, null, bool, double (number), long or ulong
 // (BigInt), string, Dictionary<string, object> (object), object[] (array), JSFunction (function), ArrayBuffer or
 // TypedArray. The app's JS side exports its values by name with Export; its functions are C# delegates.
+// As in N-API, the handles made while JS calls a C# callback are released when it returns; a reference holds its
+// value.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -78,7 +80,7 @@ namespace EngineStandIn
         static readonly int[] s_ElementSizes = { 1, 1, 1, 2, 2, 4, 4, 4, 8, 8, 8 };
         static readonly ConcurrentDictionary<string, object> s_Exports = new ConcurrentDictionary<string, object>();
         static readonly ConcurrentDictionary<IntPtr, object> s_Values = new ConcurrentDictionary<IntPtr, object>();
-        static readonly ConcurrentDictionary<IntPtr, IntPtr> s_References = new ConcurrentDictionary<IntPtr, IntPtr>();
+        static readonly ConcurrentDictionary<IntPtr, object> s_References = new ConcurrentDictionary<IntPtr, object>();
         static readonly ConcurrentDictionary<IntPtr, NapiCallbackFunc> s_Callbacks = new ConcurrentDictionary<IntPtr, NapiCallbackFunc>();
         static long s_LastHandle = 0;
 
@@ -162,7 +164,7 @@ namespace EngineStandIn
 
         public static IntPtr GetNapiValueByNapiRef(IntPtr jsObjectRef)
         {
-            return jsObjectRef == IntPtr.Zero ? IntPtr.Zero : s_References[jsObjectRef];
+            return jsObjectRef == IntPtr.Zero ? IntPtr.Zero : New(s_References[jsObjectRef]);
         }
 
         public static IntPtr CreateNapiReference(IntPtr jsObject)
@@ -170,13 +172,13 @@ namespace EngineStandIn
             if (jsObject == IntPtr.Zero)
                 return IntPtr.Zero;
             IntPtr reference = NewHandle();
-            s_References[reference] = jsObject;
+            s_References[reference] = Value<object>(jsObject);
             return reference;
         }
 
         public static bool DeleteNapiReference(IntPtr jsObjectRef)
         {
-            return s_References.TryRemove(jsObjectRef, out IntPtr _);
+            return s_References.TryRemove(jsObjectRef, out object _);
         }
 
         public static IntPtr GetNamedProperty(IntPtr jsObjectRef, string propertyName)
@@ -215,8 +217,12 @@ namespace EngineStandIn
         {
             return New(new JSFunction((thisValue, args) =>
             {
-                object result = s_Callbacks[callbackGCHandle](Array.ConvertAll(args, New));
-                return Value<object>(ConvertToJSValue(result));
+                long scope = Interlocked.Read(ref s_LastHandle);
+                object result = Value<object>(ConvertToJSValue(s_Callbacks[callbackGCHandle](Array.ConvertAll(args, New))));
+                foreach (IntPtr handle in s_Values.Keys)
+                    if ((long)handle > scope)
+                        s_Values.TryRemove(handle, out object _);
+                return result;
             }));
         }
 

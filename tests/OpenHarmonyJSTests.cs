@@ -201,6 +201,12 @@ namespace UnityEngine.Tests
             Assert.Equal(60, app.Call<int>("sumBytes", buffer));
             Assert.Equal(new byte[] { 7, 8, 9 }, app.Call<OpenHarmonyJSArrayBuffer>("makeBuffer").GetValue());
             Assert.Null(new OpenHarmonyJSArrayBuffer(0).GetValue());
+            OpenHarmonyJSArrayBuffer kept = null;
+            app.Call("keep", new OpenHarmonyJSCallback(args => kept = args[0].As<OpenHarmonyJSArrayBuffer>()));
+            app.Call("callKept", buffer);
+            Assert.Equal(new byte[] { 10, 20, 30 }, kept.GetValue());
+            kept.SetValue(new byte[] { 3, 2, 1 });
+            Assert.Equal(new byte[] { 3, 2, 1 }, buffer.GetValue());
         }
 
         [Fact]

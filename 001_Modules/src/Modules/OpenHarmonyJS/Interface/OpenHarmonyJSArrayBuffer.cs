@@ -68,7 +68,7 @@ namespace UnityEngine
             if (m_DataLength == 0)
                 return null;
 
-            IntPtr bufferValue = OpenHarmonyJSAPI.GetValueFromArrayBuffer(m_ArrayBufferData);
+            IntPtr bufferValue = OpenHarmonyJSAPI.GetValueFromArrayBuffer(GetNapiValue());
             if (bufferValue == IntPtr.Zero)
                 return null;
 
@@ -86,7 +86,7 @@ namespace UnityEngine
             if (dataValue.Length != m_DataLength)
                 return;
 
-            OpenHarmonyJSAPI.SetValueToArrayBuffer(m_ArrayBufferData, dataValue, m_DataLength);
+            OpenHarmonyJSAPI.SetValueToArrayBuffer(GetNapiValue(), dataValue, m_DataLength);
         }
 
         /// <summary>
