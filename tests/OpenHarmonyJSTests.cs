@@ -135,6 +135,8 @@ namespace UnityEngine.Tests
             Assert.Equal(new double[] { 255, 0 }, app.Call<double[]>("echo", new byte[] { 255, 0 }));
             Assert.Equal(new double[] { -128 }, app.Call<double[]>("echo", new sbyte[] { -128 }));
             Assert.Equal(new double[] { -300 }, app.Call<double[]>("echo", new short[] { -300 }));
+            Assert.Equal(new double[] { 65535 }, app.Call<double[]>("echo", new ushort[] { 65535 }));
+            Assert.Equal(new double[] { uint.MaxValue }, app.Call<double[]>("echo", new[] { uint.MaxValue }));
             Assert.Equal(new double[] { 0.5 }, app.Call<double[]>("echo", new[] { 0.5f }));
             Assert.Equal(new double[] { 0.25 }, app.Call<double[]>("echo", new[] { 0.25 }));
             Assert.Equal(new[] { true, false }, app.Call<bool[]>("echo", new[] { true, false }));
@@ -177,6 +179,7 @@ namespace UnityEngine.Tests
             var app = new OpenHarmonyJSObject("app");
             Assert.Throws<Exception>(() => app.Call("echo", DateTime.Now));
             Assert.Throws<Exception>(() => app.Call("echo", new[] { DateTime.Now }));
+            Assert.Throws<Exception>(() => app.Call("echo", new[] { ulong.MaxValue }));
             Assert.Throws<Exception>(() => app.Call<DateTime>("echo", 1));
             Assert.Throws<Exception>(() => Exported<Array>(new object[] { OpenHarmonyJSBindingsHelpers.Undefined }));
         }

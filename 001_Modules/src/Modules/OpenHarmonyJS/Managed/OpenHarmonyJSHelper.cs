@@ -272,6 +272,16 @@ namespace UnityEngine
                     int[] intArray = Array.ConvertAll((short[])array, x => (int)x);
                     return OpenHarmonyJSAPI.ToIntArray(intArray);
                 }
+                else if (elementType == typeof(ushort))
+                {
+                    int[] intArray = Array.ConvertAll((ushort[])array, x => (int)x);
+                    return OpenHarmonyJSAPI.ToIntArray(intArray);
+                }
+                else if (elementType == typeof(uint))
+                {
+                    double[] doubleArray = Array.ConvertAll((uint[])array, x => (double)x);
+                    return OpenHarmonyJSAPI.ToDoubleArray(doubleArray);
+                }
                 else if (elementType == typeof(long))
                     return OpenHarmonyJSAPI.ToInt64Array((long[])array);
                 else if (elementType == typeof(float))
@@ -295,7 +305,7 @@ namespace UnityEngine
                     return OpenHarmonyJSAPI.ToObjectArray((OpenHarmonyJSObject[])array);
                 throw new Exception("OpenHarmonyJSHelper ConvertToJSArray Failed! Unknown array element type '" + elementType + "'");
             }
-            return IntPtr.Zero;
+            throw new Exception("OpenHarmonyJSHelper ConvertToJSArray Failed! Unknown array element type '" + elementType + "'");
         }
 
     }
