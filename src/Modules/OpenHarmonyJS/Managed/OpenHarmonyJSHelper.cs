@@ -227,7 +227,7 @@ namespace UnityEngine
         private static FieldType[] JSTypedArrayToCSharpArray<FieldType>(IntPtr arrayBuffer, UInt64 length, int itemSize, UInt64 byteOffet)
         {
             byte[] buffer = new byte[length * (UInt64)itemSize];
-            Marshal.Copy((IntPtr)(arrayBuffer), buffer, 0, buffer.Length);
+            Marshal.Copy(arrayBuffer, buffer, 0, buffer.Length);
 
             FieldType[] newArray = new FieldType[length];
             Buffer.BlockCopy(buffer, 0, newArray, 0, buffer.Length);
